@@ -14,7 +14,7 @@ namespace ComImgProc
         public Clip()
         {
             // Clip reports itself with the image-watermark name and type, so the batch loop treats
-            // it as an ADD_IMAGE task and casts it to InsertImage, not to Clip.
+            // it as an ADD_IMAGE task and casts it to Clip.
             Name = TaskName.ADD_IMAGE;
             Type = TaskType.ADD_IMAGE;
             // Priority 1 places this after ChangeSize (priority 0) when the task list is sorted by

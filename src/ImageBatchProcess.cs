@@ -191,6 +191,7 @@ namespace ComImgProc
                 // Started reports the total number of images, which receivers can use as the
                 // progress maximum.
                 OnStarted(new CountEventArgs(srcImgList.Count));
+                PreProcessTaskList(ref srcTaskList);
                 pThreadCount = 1;
                 Thread th = new Thread(new ParameterizedThreadStart(StartSingleProcess));
                 th.IsBackground = true;
@@ -363,14 +364,14 @@ namespace ComImgProc
                                 if (isCover == true)
                                 {
                                     // Overwrite mode writes next to the source, cut at the last
-                                    // backslash. A FullName with no backslash makes LastIndexOf
-                                    // return -1, Substring throws, and the image is reported as
-                                    // failed.
-                                    destFile = imgList[j].FullName.Substring(0, imgList[j].FullName.LastIndexOf('\\')) + "\\" + GetDestFileName(imgList[j].FileName, fileType, changeFileNameTask);
+                                    // directory separator. A FullName with no separator makes
+                                    // LastIndexOf return -1, Substring throws, and the image is
+                                    // reported as failed.
+                                    destFile = imgList[j].FullName.Substring(0, imgList[j].FullName.LastIndexOf(Path.DirectorySeparatorChar)) + Path.DirectorySeparatorChar + GetDestFileName(imgList[j].FileName, fileType, changeFileNameTask);
                                 }
                                 else
                                 {
-                                    destFile = destDir + "\\" + GetDestFileName(imgList[j].FileName, fileType, changeFileNameTask);
+                                    destFile = destDir + Path.DirectorySeparatorChar + GetDestFileName(imgList[j].FileName, fileType, changeFileNameTask);
                                 }
 
                                 //图片处理
@@ -395,7 +396,7 @@ namespace ComImgProc
                                     }
                                     else if (task.Type == TaskType.ADD_IMAGE)
                                     {
-                                        InsertImage insertImageTask = (InsertImage)task;
+                                        Clip insertImageTask = (Clip)task;
                                         img = insertImageTask.AddImage(img);
                                     }
                                     else if (task.Type == TaskType.ADD_TEXT)
@@ -556,6 +557,7 @@ namespace ComImgProc
                 directIsJustCopyFile = false;
                 if (taskList != null)
                 {
+                    PreProcessTaskList(ref taskList);
                     for (int i = 0; i < taskList.Count; i++)
                     {
                         if (taskList[i].Type == TaskType.CHANGE_FILE_NAME)
@@ -612,11 +614,11 @@ namespace ComImgProc
                         //获取目标文件的路径
                         if (isCover == true)
                         {
-                            directDestFile = img.FullName.Substring(0, img.FullName.LastIndexOf('\\')) + "\\" + GetDestFileName(img.FileName, directFileType, directChgNameTask);
+                            directDestFile = img.FullName.Substring(0, img.FullName.LastIndexOf(Path.DirectorySeparatorChar)) + Path.DirectorySeparatorChar + GetDestFileName(img.FileName, directFileType, directChgNameTask);
                         }
                         else
                         {
-                            directDestFile = destDir + "\\" + GetDestFileName(img.FileName, directFileType, directChgNameTask);
+                            directDestFile = destDir + Path.DirectorySeparatorChar + GetDestFileName(img.FileName, directFileType, directChgNameTask);
                         }
 
                         //图片处理
@@ -639,7 +641,7 @@ namespace ComImgProc
                             }
                             else if (task.Type == TaskType.ADD_IMAGE)
                             {
-                                InsertImage insertImageTask = (InsertImage)task;
+                                Clip insertImageTask = (Clip)task;
                                 tmpImg = insertImageTask.AddImage(tmpImg);
                             }
                             else if (task.Type == TaskType.ADD_TEXT)
