@@ -46,9 +46,6 @@ namespace ComImgProc.Tests
             {
                 case ".jpg": return ImageFormat.Jpeg;
                 case ".bmp": return ImageFormat.Bmp;
-                case ".gif": return ImageFormat.Gif;
-                case ".tif": return ImageFormat.Tiff;
-                case ".ico": return ImageFormat.Icon;
                 default: return ImageFormat.Png;
             }
         }
