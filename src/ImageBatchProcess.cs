@@ -358,6 +358,15 @@ namespace ComImgProc
                         try
                         {
                             {
+                                // The previous image's pair is released before the next is read.
+                                if (img != null)
+                                {
+                                    img.Dispose();
+                                }
+                                if (bitmap != null)
+                                {
+                                    bitmap.Dispose();
+                                }
                                 //读取原图片
                                 img = ImageProcess.FromFile(imgList[j].FullName);
                                 //获取目标文件的路径
@@ -378,6 +387,7 @@ namespace ComImgProc
                                 for (int i = 0; i < taskList.Count; i++)
                                 {
                                     task = taskList[i];
+                                    Image lastImg = img;
                                     if (task.Type == TaskType.CHANGE_FILE_NAME)
                                     {
                                         continue;
@@ -386,7 +396,7 @@ namespace ComImgProc
                                     {
                                         ChangeSize changeSizeTask = (ChangeSize)task;
                                         // Each task returns a new image that replaces img. The
-                                        // previous image is not disposed here.
+                                        // previous image is disposed after the chain below.
                                         img = changeSizeTask.ResizeImage(img);
                                     }
                                     else if (task.Type == TaskType.CHANGE_FILE_TYPE)
@@ -424,6 +434,10 @@ namespace ComImgProc
                                     {
                                         Rotate rotateTask = (Rotate)task;
                                         img = rotateTask.RotateFlip(img);
+                                    }
+                                    if (lastImg != null && lastImg != img)
+                                    {
+                                        lastImg.Dispose();
                                     }
                                 }
 
@@ -526,8 +540,8 @@ namespace ComImgProc
             }
             finally
             {
-                // Only the last image and bitmap of the loop are disposed here. Earlier ones are
-                // replaced in the loop without disposal.
+                // The loop disposes each earlier image and bitmap, so only the last pair is left
+                // for here.
                 if (img != null)
                 {
                     img.Dispose();
@@ -625,6 +639,7 @@ namespace ComImgProc
                         for (int i = 0; i < taskList.Count; i++)
                         {
                             task = taskList[i];
+                            Image lastImg = tmpImg;
                             if (task.Type == TaskType.CHANGE_FILE_NAME)
                             {
                                 continue;
@@ -663,6 +678,10 @@ namespace ComImgProc
                             {
                                 Rotate rotateTask = (Rotate)task;
                                 tmpImg = rotateTask.RotateFlip(tmpImg);
+                            }
+                            if (lastImg != null && lastImg != tmpImg)
+                            {
+                                lastImg.Dispose();
                             }
                         }
 

@@ -204,7 +204,10 @@ namespace ComImgProc
                             float referPosY = 0;
                             #endregion
                             #region 获取文字长度高度
-                            Graphics g = Graphics.FromImage(srcImage);
+                            // Measured on a scratch bitmap, as an image with an indexed pixel
+                            // format (a GIF, say) gives no Graphics.
+                            Bitmap measureImg = new Bitmap(1, 1);
+                            Graphics g = Graphics.FromImage(measureImg);
                             // These defaults are written back to the fields, so later calls keep
                             // them.
                             if (string.IsNullOrEmpty(fontName)) fontName = "Times New Roman";
@@ -228,6 +231,7 @@ namespace ComImgProc
                                     case "strikeout": ft = System.Drawing.FontStyle.Strikeout; break;
                                     default: break;
                                 }
+                                tempFt.Dispose();
                                 tempFt = new Font(fontName, fontSize, ft);
                             }
                             g.TextRenderingHint = TextRenderingHint.AntiAlias;
@@ -238,8 +242,12 @@ namespace ComImgProc
                             StringFormat f = StringFormat.GenericTypographic;
                             f.FormatFlags = f.FormatFlags | StringFormatFlags.MeasureTrailingSpaces;
                             // The Graphics, Font and StringFormat objects are used only for
-                            // measuring and are not disposed here.
+                            // measuring and are disposed right after.
                             SizeF strSize = g.MeasureString(writeText, tempFt, new PointF(0, 0), f);
+                            f.Dispose();
+                            tempFt.Dispose();
+                            g.Dispose();
+                            measureImg.Dispose();
                             #endregion
                             #region 九宫格相对位置
                             // The offsets are anchors in pixels. The width or height left over is

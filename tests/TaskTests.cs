@@ -115,17 +115,19 @@ namespace ComImgProc.Tests
             TestImages.AssertColor(Color.Blue, TestImages.LoadAs(Path.Combine(dest, "a.jpg"), ImageFormat.Jpeg, 40, 10).GetPixel(20, 5), 12);
         }
 
-        [Fact]
-        public void TextGoesToItsNineGridPlace()
+        [Theory]
+        [InlineData("a.png")]
+        [InlineData("a.gif")]
+        public void TextGoesToItsNineGridPlace(string name)
         {
             string src = TestImages.NewDir();
             string dest = TestImages.NewDir();
-            ImageFile a = TestImages.Draw(src, "a.png", 200, 100, Color.White);
+            ImageFile a = TestImages.Draw(src, name, 200, 100, Color.White);
             InsertText text = new InsertText { Text = "MMM", FontSize = 16, PosType = PositionType.RELATIVE, RelativePos = NinePosition.BOTTOM_RIGHT, XPosition = -10 };
 
             BatchRun.Of(dest, new List<Task> { text }, a);
 
-            Rectangle ink = TestImages.Ink(TestImages.LoadAs(Path.Combine(dest, "a.png"), ImageFormat.Png, 200, 100));
+            Rectangle ink = TestImages.Ink(TestImages.LoadAs(Path.Combine(dest, name), TestImages.FormatOf(name), 200, 100));
             Assert.InRange(ink.Right, 185, 190);
             Assert.InRange(ink.Bottom, 90, 100);
             Assert.InRange(ink.Left, 100, 180);

@@ -46,6 +46,7 @@ namespace ComImgProc.Tests
             {
                 case ".jpg": return ImageFormat.Jpeg;
                 case ".bmp": return ImageFormat.Bmp;
+                case ".gif": return ImageFormat.Gif;
                 default: return ImageFormat.Png;
             }
         }
