@@ -10,7 +10,7 @@ namespace ComImgProc
     {
         public ChangeNor()
         {
-            this.Name = "反相/底片效果";
+            this.Name = TaskName.CHANGE_NOR;
             this.Type = TaskType.CHANGE_NOR;
             this.Priority = 1;//图像处理优先级比较高
         }

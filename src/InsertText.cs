@@ -12,7 +12,7 @@ namespace ComImgProc
     {
         public InsertText()
         {
-            this.Name = "添加文字水印";
+            this.Name = TaskName.ADD_TEXT;
             this.Type = TaskType.ADD_TEXT;
             this.Priority = 1;
         }
