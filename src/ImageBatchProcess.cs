@@ -63,7 +63,7 @@ namespace ComImgProc
         /// <summary>
         /// 同步对象
         /// </summary>
-        private object pMethod = new object();
+        private object howToProcessLock = new object();
 
         private bool isCover = false; 
 
@@ -449,7 +449,7 @@ namespace ComImgProc
                                     {
                                         // The lock serialises the prompt and the decision, which
                                         // are shared with ProcessImageDirect.
-                                        lock (pMethod)
+                                        lock (howToProcessLock)
                                         {
                                             howToProcess.Msg = "文件已存在，是否覆盖？\r\n" + destFile;
                                             switch (howToProcess.Method)
@@ -689,7 +689,7 @@ namespace ComImgProc
                             bitmap = ImageProcess.WrapBitmap(tmpImg);
                             if (File.Exists(directDestFile) == true)
                             {
-                                lock (pMethod)
+                                lock (howToProcessLock)
                                 {
                                     howToProcess.Msg = "文件已存在，是否覆盖？\r\n" + directDestFile;
                                     switch (howToProcess.Method)
