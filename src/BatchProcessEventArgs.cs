@@ -41,16 +41,7 @@ namespace ComImgProc
         /// </summary>
         public bool Equals(ImageFile obj)
         {
-            bool result = false;
-            if (obj.FullName == this.FullName)
-            {
-                result = true;
-            }
-            else
-            {
-                result = false;
-            }
-            return result;
+            return obj.FullName == this.FullName;
         }
     }
 
