@@ -27,8 +27,8 @@ namespace ComImgProc
         private string fontName = "Times New Roman";
         private float fontSize = 10f;
         private string fontStyle = "";
-        private Color colorBegin = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Black);//渐变色
-        private Color colorEnd = System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.Black);
+        private Color colorBegin = Color.FromKnownColor(KnownColor.Black);//渐变色
+        private Color colorEnd = Color.FromKnownColor(KnownColor.Black);
         private PositionType posType;
         private NinePosition relativePos = NinePosition.CENTER;
 
@@ -174,7 +174,7 @@ namespace ComImgProc
         /// <returns>返回添加了文字水印后的图片</returns>
         public Image AddText(Image srcImage)
         {
-            Image tempImg = null; ;
+            Image tempImg = null;
             try
             {
                 string writeText = "";//要添加的文字
